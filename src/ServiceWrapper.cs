@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
-using System.Xml;
 
 namespace KactusDiscovery
 {
@@ -39,7 +38,7 @@ namespace KactusDiscovery
         {
             public ObjectArraySerializer(OperationDescription operation) : base(operation) { }
 
-            public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes)
+            public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
             {
                 return base.CreateSerializer(type, name, ns, new List<Type>(knownTypes) { typeof(object[]) });
             }
