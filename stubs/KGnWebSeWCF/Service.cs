@@ -131,8 +131,7 @@ namespace KGnWebSeWCF
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            LoggedIn();
-            var key = Column(Run("PRAGMA table_info(\"" + ProviderName + "\")"), 1)[0];
+            var key = ((object[])AS_GetParams(ProviderName, ref OwnerData))[0];
             return Run("SELECT * FROM \"" + ProviderName + "\" WHERE \"" + key + "\" = @p1", ((object[])Row)[0]);
         }
 
