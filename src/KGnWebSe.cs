@@ -49,8 +49,12 @@ namespace KGnWebSeBD
             // Kept so that InicializaServer can rebuild the same channel after a failure.
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel. The previous channel is neither closed nor aborted
-            // here.
+            // Each call replaces the channel. The previous channel is aborted so that it does not
+            // stay open.
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnWebSeWCF>(valueA, valueB).Channel;
 
         }
@@ -89,13 +93,10 @@ namespace KGnWebSeBD
             }
             catch (TimeoutException ex)
             {
+                // The server may have applied the delta already, so after reconnecting it is not
+                // sent again.
                 InicializaServer();
-                rta = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (rta == null)
-                {
-                    return DBNull.Value;
-                }
-                return rta;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -544,11 +545,10 @@ namespace KGnWebSeBD
             }
             catch (TimeoutException ex)
             {
+                // The server may still run the statement, so after reconnecting it is not sent
+                // again.
                 InicializaServer();
-                var_in = (object[])pDataIN;
-                rta = com.EjecutarSQL(var_in, out objOut, out pStError);
-                pDataOUT = objOut;
-                return rta;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -592,7 +592,8 @@ namespace KGnWebSeBD
         public void Dispose()
         {
             // A channel in the Faulted state cannot be closed cleanly, so it is aborted. Otherwise
-            // it is closed gracefully, which can itself throw if the connection drops.
+            // it is closed gracefully, which can itself throw if the connection drops; the channel
+            // is then aborted and the error passed on.
             if (com != null)
             {
                 var channel = (System.ServiceModel.IClientChannel)com;
@@ -602,7 +603,15 @@ namespace KGnWebSeBD
                 }
                 else
                 {
-                    channel.Close();
+                    try
+                    {
+                        channel.Close();
+                    }
+                    catch
+                    {
+                        channel.Abort();
+                        throw;
+                    }
                 }
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KGnWebSeBD;
@@ -197,12 +198,39 @@ namespace KGnWebSeBD.Tests
             Login();
             host.Abort();
             host = KGnWebSeWCF.Program.Open(port);
-            Assert.Equal(new object[] { new object[] { 1L } }, Sql("SELECT 1"));
+            int recsOut;
+            object parameters = DBNull.Value;
+            Assert.Equal(new object[] { new object[] { 1L } }, client.AS_GetRecords("", -1, out recsOut, 0, "SELECT 1", ref parameters, ref owner));
             host.Abort();
             host = KGnWebSeWCF.Program.Open(port);
             object dataOut;
             var ex = Assert.Throws<COMException>(() => client.Generic(new object[] { 1 }, out dataOut));
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+        }
+
+        /// <summary>
+        /// Gives the call less time than the server takes.
+        /// </summary>
+        void TimesOut(Action call)
+        {
+            var channel = (IContextChannel)typeof(KGnWebSe).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            channel.OperationTimeout = TimeSpan.FromSeconds(0.2);
+            var ex = Assert.Throws<COMException>(call);
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+        }
+
+        [Fact]
+        public void ACallThatChangesDataIsNotSentAgainAfterATimeout()
+        {
+            Table("SLOW1");
+            Sql("CREATE TABLE N AS WITH RECURSIVE C(X) AS (SELECT 1 UNION ALL SELECT X + 1 FROM C WHERE X < 300) SELECT X FROM C");
+            Sql("CREATE TRIGGER SLOW1_INS AFTER INSERT ON SLOW1 BEGIN SELECT sum(A.X * B.X + C.X) FROM N A, N B, N C; END");
+            int errors;
+            TimesOut(() => client.AS_ApplyUpdates("SLOW1", new object[] { new object[] { 1, "uno" } }, 0, out errors, ref owner));
+            object rows;
+            string error;
+            TimesOut(() => client.EjecutarSQL(new object[] { "INSERT INTO SLOW1 VALUES (2, 'dos')" }, out rows, out error));
+            Assert.Equal(new object[] { new object[] { 2L } }, Sql("SELECT count(*) FROM SLOW1"));
         }
 
         [Fact]
