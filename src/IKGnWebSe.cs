@@ -11,7 +11,7 @@ namespace KGnWebSeBD
         /// <summary>
         /// Must be called first. It creates the service channel that every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// A return of 1 means the login was rejected, and pStError carries the reason.
         /// </summary>

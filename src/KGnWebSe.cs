@@ -25,15 +25,15 @@ namespace KGnWebSeBD
 
         object g_data_in, g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         private void InicializaServer()
         {
             // Rebuilds the channel from the last saved address values and then replays the last
-            // login payload. This runs only after some earlier call has stored g_valueA, g_valueB
+            // login payload. This runs only after some earlier call has stored g_host, g_port
             // and g_data_in.
-            Set_Appserver(g_valueA, g_valueB); 
+            Set_Appserver(g_host, g_port); 
 
             // Only a return code of 1 counts as a failed login. If the login call itself hits a
             // communication error or timeout, ProgramLogin returns 0, so no exception is raised
@@ -44,18 +44,18 @@ namespace KGnWebSeBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
             // Kept so that InicializaServer can rebuild the same channel after a failure.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call replaces the channel. The previous channel is aborted so that it does not
             // stay open.
             if (com != null)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnWebSeWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnWebSeWCF>(host, port).Channel;
 
         }
 

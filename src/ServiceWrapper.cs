@@ -7,16 +7,16 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// A session channel of contract T to the application server at host valueA, port valueB.
+    /// A session channel of contract T to the application server at host, port.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KGnWebSeWCF"));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/KGnWebSeWCF"));
             KnowObjectArrays(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
