@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using KGnWebSeBD;
 using Xunit;
 
 namespace KGnWebSeBD.Tests
