@@ -13,7 +13,7 @@ namespace KGnWebSeBD
         /// </summary>
         void Set_Appserver(string host, string port);
         /// <summary>
-        /// A return of 1 means the login was rejected, and pStError carries the reason.
+        /// A return of 1 means the login was rejected, and p_txtError carries the reason.
         /// </summary>
         int ProgramLogin(object p_data_in,out object p_data_out ,out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
